@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CharacterModel : MonoBehaviour
+{
+    public void SpellcastAnimationComplete()
+    {
+        GameManager.Instance.MessagingManager.BroadCast(MessagingManager.MessageType.CharacterSpellcastAnimationComplete);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class IAPListingStartBoost : IAPListingUIElement
+{
+    public override void Setup(IAPItem listing)
+    {
+        base.Setup(listing);
+    }
+
+}

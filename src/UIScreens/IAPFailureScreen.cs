@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class IAPFailureScreen: Screen
+{
+    public Text successText;
+
+    public override void Initialize() 
+    {
+        HideScreen();
+    }
+
+    public override void OnMinionReset() {}
+
+    public void ShowIAPSuccess(string failureText) {
+        successText.text = failureText;
+
+        ShowScreen();
+    }
+}
