@@ -940,13 +940,13 @@ public class GameManager : MonoBehaviour {
 
     public void ResyncPotionModifiers() {
         if (PotionTimeLeft(AlchemyPotionIdentifier.PROFIT_BOOST) > 0) {
-            alchemyRevModifier = 8.00d;
+            alchemyRevModifier = 4.00d;
         } else {
             alchemyRevModifier = 1;
         }
 
         if (PotionTimeLeft(AlchemyPotionIdentifier.SPEED_BOOST) > 0) {
-            alchemySpeedModifier = 0.125d;
+            alchemySpeedModifier = 0.25d;
         } else {
             alchemySpeedModifier = 1;
         }

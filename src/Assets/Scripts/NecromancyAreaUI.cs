@@ -141,6 +141,7 @@ public class NecromancyAreaUI : MonoBehaviour
 
         montey.gameObject.transform.position = new Vector3( xPosition, pos.y, pos.z );
         montey.gameObject.SetActive( true );
+        GameManager.Instance.MessagingManager.BroadCast( MessagingManager.MessageType.Tutorial_MonteySpawnComplete );
     }
 
     public void AnimateMonteyOffscreen ()
