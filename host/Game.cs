@@ -97,7 +97,9 @@ public class Game
         iapShop.startBoostPrefab = Prefab<IAPListingStartBoost>("IAPListingStartBoost");
         iapShop.alchemyUpgradePrefab = Prefab<IAPListingAlchemyRoomUpgrade>("IAPListingAlchemyRoomUpgrade");
         AlchemyScreen alchemy = Shared<AlchemyScreen>(Child(uiRoot, "alchemyScreen"));
-        Shared<AlchemyRecipeSubscreen>(Child(alchemy.gameObject, "recipeScreen")).recipeUIPrefab = Prefab<AlchemyRecipeUIElement>("AlchemyRecipe");
+        AlchemyRecipeSubscreen recipeScreen = Shared<AlchemyRecipeSubscreen>(Child(alchemy.gameObject, "recipeScreen"));
+        recipeScreen.recipeUIPrefab = Prefab<AlchemyRecipeUIElement>("AlchemyRecipe");
+        recipeScreen.gameObject.SetActive(false); // the scene held the recipe list closed; the recipe button opens it
         NecromancyAreaUI necromancy = Shared<NecromancyAreaUI>(Child(play.gameObject, "necromanyAreaUI"));
         necromancy.monteyUIPrefab = Prefab<MonteyCharacterUI>("Montey");
         necromancy.lazers = Enumerable.Range(0, 12).Select(i => Lazer(necromancy.gameObject, "lazer" + i, "SpawnEnemy")).ToArray();
@@ -350,6 +352,19 @@ public class Game
         }
     }
 
+    // What the player sees and can tap: while the loading screen is shown it covers the whole game
+    IEnumerable<GameObject> Shown()
+    {
+        Transform loading = loadingManager.loadingScreen.transform;
+        return AllObjects().Where(o => o.activeInHierarchy && (!loading.gameObject.activeInHierarchy || Under(o.transform, loading)));
+    }
+
+    static bool Under(Transform t, Transform root)
+    {
+        for (; t != null; t = t.parent) { if (t == root) { return true; } }
+        return false;
+    }
+
     // An object's path: names from the root joined by '/', same-named siblings told apart by #n
     static string PathOf(GameObject go)
     {
@@ -413,11 +428,18 @@ public class Game
 
     string Tap(string path)
     {
-        Button button = AllObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Button>()).Where(b => b as object != null)
+        Button button = Shown().Select(o => o.GetComponent<Button>()).Where(b => b as object != null)
             .FirstOrDefault(b => PathOf(b.gameObject) == path || PathOf(b.gameObject).EndsWith("/" + path));
         if (button == null) { return "no active button at " + path + "\n"; }
-        if (!button.interactable) { return PathOf(button.gameObject) + " is disabled\n"; }
-        button.onClick.Invoke();
+        Graphic graphic = button.GetComponent<Graphic>();
+        if (!button.interactable || graphic as object != null && !graphic.raycastTarget) { return PathOf(button.gameObject) + " is disabled\n"; }
+        try { button.onClick.Invoke(); }
+        catch (Exception e)
+        {
+            // As Unity does, a failing click handler is logged and the game goes on
+            Engine.Errors.Add(e);
+            Debug.LogError("exception in " + PathOf(button.gameObject) + " onClick: " + e);
+        }
         Engine.Frame(FRAME_TIME);
         return string.Empty;
     }
@@ -425,7 +447,7 @@ public class Game
     string ScreenText()
     {
         StringBuilder output = new StringBuilder();
-        foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy))
+        foreach (GameObject go in Shown())
         {
             Text text = go.GetComponent<Text>();
             if (text as object != null && text.enabled && !string.IsNullOrEmpty(text.text)) { output.AppendLine(PathOf(go) + ": " + text.text); }

@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab client SDK (game server and sign-in): LoginWithCustomID gives a stable PlayFabId made
-// from the custom id (NewlyCreated only the first time), GetUserData/UpdateUserData keep each player's key/value
+// from the custom id (NewlyCreated only the first time; fails without internet), GetUserData/UpdateUserData keep each player's key/value
 // records in PlayFabSettings.StoreFolder/store.json, so a later run finds them. Callbacks run at once.
 using System;
 using System.Collections.Generic;
@@ -66,6 +66,11 @@ namespace PlayFab
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
+            if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
+            {
+                errorCallback?.Invoke(new PlayFabError { ErrorMessage = "Cannot connect to server", ErrorDetails = "ConnectionError" });
+                return;
+            }
             Store store = Load();
             string id;
             bool newlyCreated = !store.Accounts.TryGetValue(request.CustomId ?? "", out id);
