@@ -452,7 +452,8 @@ namespace UnityEngine
             var live = Behaviours(roots).Where(b => b.enabled).ToList();
             foreach (var b in live)
                 if (Runs(b) && !b.started) { b.started = true; Call(b, "Start"); }
-            foreach (var b in live)
+            // Like Unity's usual order: the newest scripts (children after their parents) update first
+            foreach (var b in Enumerable.Reverse(live))
                 if (Runs(b)) Call(b, "Update");
 
             foreach (var p in Due(invokes))

@@ -7,11 +7,16 @@ public class BackKeyTests
     {
         TestGame test = TestGame.Start();
         GameManager.Instance.AddMoney(1000);
-        test.Run("tap SettingsButton");
-        Assert.Contains("settingsScreen/playfabIDText", test.Screen());
+        test.Run("tap SettingsButton", "tap statsButton");
+        Assert.Contains("lifetimeStatsScreen/resets", test.Screen());
 
-        test.Run("back");
+        test.Run("back"); // the sub-screen on top closes first
         string screen = test.Screen();
+        Assert.DoesNotContain("lifetimeStatsScreen/", screen);
+        Assert.Contains("settingsScreen/playfabIDText", screen);
+
+        test.Run("wait 1", "back");
+        screen = test.Screen();
         Assert.DoesNotContain("settingsScreen/", screen);
         Assert.DoesNotContain("exitScreen/", screen);
 
