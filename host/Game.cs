@@ -242,9 +242,9 @@ public class Game
             {
                 field.SetValue(component, shared);
             }
-            else if (Blank(type) != null)
+            else if (Blank(type) is object blank)
             {
-                field.SetValue(component, Blank(type));
+                field.SetValue(component, blank);
             }
             else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
@@ -429,7 +429,7 @@ public class Game
     string Tap(string path)
     {
         Button button = Shown().Select(o => o.GetComponent<Button>()).Where(b => b as object != null)
-            .FirstOrDefault(b => PathOf(b.gameObject) == path || PathOf(b.gameObject).EndsWith("/" + path));
+            .FirstOrDefault(b => ("/" + PathOf(b.gameObject)).EndsWith("/" + path));
         if (button == null) { return "no active button at " + path + "\n"; }
         Graphic graphic = button.GetComponent<Graphic>();
         if (!button.interactable || graphic as object != null && !graphic.raycastTarget) { return PathOf(button.gameObject) + " is disabled\n"; }

@@ -30,7 +30,22 @@ public class TravelScreen: Screen
     public override void Initialize()
     {
         UpdateRegionEntries();
-        GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, UpdateRegionEntries);
+        GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, UpdateShownRegionEntries);
+    }
+
+    public override void ShowScreen()
+    {
+        UpdateRegionEntries();
+        base.ShowScreen();
+    }
+
+    // Money changes every frame: the entries only need to follow it while the map is shown
+    void UpdateShownRegionEntries()
+    {
+        if (gameObject.activeInHierarchy)
+        {
+            UpdateRegionEntries();
+        }
     }
 
     public override void OnMinionReset()

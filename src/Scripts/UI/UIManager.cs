@@ -45,9 +45,9 @@ public class UIManager : MonoBehaviour
         foreach (Screen screen in screens)
         {
             screen.Initialize();
+            screen.HideScreen();
         }
         foreach (Screen screen in new Screen[] { overseerWindow, minionsWindow, travelScreen, settingsScreen }) { screen.HideScreen(); }
-        foreach (Screen screen in screens) { screen.HideScreen(); }
 
         GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.DialogContinue, ShowNextDialog);
     }
