@@ -422,7 +422,12 @@ public class Game
             default:
                 return "unknown command: " + words[0] + " (tap PATH, wait SECONDS, back, pause, resume, screen, quit)\n";
         }
-        if (Application.QuitRequested) { Ended = true; }
+        // A quit the game asks for closes the app, as Unity's Application.Quit does
+        if (Application.QuitRequested && !Ended)
+        {
+            Engine.Quit();
+            Ended = true;
+        }
         return output;
     }
 

@@ -5,8 +5,13 @@ public class BackKeyTests
     [Fact]
     public void BackClosesTheOpenScreenThenOpensTheExitScreenWhoseSaveAndExitSaves()
     {
-        TestGame test = TestGame.Start();
-        GameManager.Instance.AddMoney(1000);
+        TestGame test = SaveTests.StartPastIntro();
+        GameManager.Instance.AddSoulGem(1, true); // an autosave, less than 60 s before Save & Exit
+        GameManager.Instance.AddMoney(200000); // the overseer and ad boost buttons unlock, two dialogs each
+        for (int i = 0; i < 4; i++) { test.Run("wait 1", "tap continueButton"); }
+        Assert.Equal(string.Empty, test.Run("tap adboostButton/button"));
+        test.Run("back", "wait 1");
+        Assert.DoesNotContain("adBoostScreen/", test.Screen());
         test.Run("tap SettingsButton", "tap statsButton");
         Assert.Contains("lifetimeStatsScreen/resets", test.Screen());
 
@@ -27,7 +32,7 @@ public class BackKeyTests
         Assert.Empty(UnityEngine.Engine.Errors);
 
         TestGame.Start(test.dir);
-        Assert.Equal(1001, GameManager.Instance.CurrentMoney);
+        Assert.Equal(200001, GameManager.Instance.CurrentMoney);
     }
 
     [Fact]

@@ -46,7 +46,8 @@ public class AdBoostScreen: Screen
         {
             if (Input.GetKey(KeyCode.Escape))
             {
-                gameObject.SetActive(false);
+                HideScreen();
+                Screen.backcooldown = 0.6f;
             }
         }
     }
