@@ -33,6 +33,11 @@ public class AdBoostTests
         Assert.Contains("[GameManager/UI/adBoostScreen/watchAdButton] (disabled)", screen);
         Assert.InRange(GameManager.Instance.AdBoostTimeRemaining, 4 * 21600 - 1, 4 * 21600);
         Assert.Equal(2, GameManager.Instance.CurrAdRevModifier);
+
+        // the next day's views add to what is left: more than a day of boost
+        TestGame.Get<AdBoostData>(GameManager.Instance, "adBoostData").lastAdPlaysReset = DateTime.Now.AddDays(-1);
+        test.Run("wait 61", "tap watchAdButton");
+        Assert.Contains("playWindow/adBoostTime: 29:58:", test.Screen());
         Assert.Empty(UnityEngine.Engine.Errors);
     }
 

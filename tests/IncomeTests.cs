@@ -57,6 +57,12 @@ public class IncomeTests
     public void RenovateAndInvestWithEachMultiplier()
     {
         TestGame test = SaveTests.StartPastIntro();
+        test.Run("tap multipleBuyButton"); // a tower's first business renovated at 10x with its price and 1.00 more
+        GameManager.Instance.AddMoney(Element(0).info.CurrentMultiOwnCost);
+        test.Run("tap " + Business1 + "ownBusinessElement/ownBusinessButton", "tap multipleBuyButton", "tap multipleBuyButton", "tap multipleBuyButton");
+        Assert.Equal("10", Text(test.Screen(), Business1 + "businessUIElement/currentLevelText"));
+        Assert.Equal(1, GameManager.Instance.CurrentMoney, 6);
+
         GameManager.Instance.AddMoney(100);
         test.Run("tap " + Business2 + "ownBusinessElement/ownBusinessButton");
         Assert.Equal(1, Element(1).info.CurrentLevel);

@@ -19,6 +19,7 @@ public class StoreTests
     {
         TestGame test = StartInShop(500 + 500 + 300 + 100 + 150 + 200);
         Assert.Contains("storeWindow/soulGemAmountText: 1,750", test.Screen());
+        test.Run("tap adboostButton/button", "tap watchAdButton"); // an x2 ad boost runs
 
         test.Run("tap profitBoost/buyButton", "tap speedBoost/buyButton", "tap adBoost/buyButton",
             "tap necromancyLevel/buyButton", "tap profitPotion/buyButton", "tap minionPotion/buyButton");
@@ -27,6 +28,7 @@ public class StoreTests
         Assert.Equal(2, GameManager.Instance.ShopUpgradeRevModifier);
         Assert.Equal(0.5, GameManager.Instance.ShopUpgradeSpeedModifier);
         Assert.Equal(2, GameManager.Instance.ShopAdBoostRevModifier);
+        Assert.Equal(4, GameManager.Instance.CurrAdRevModifier); // the running boost at once
         Assert.Equal(2, GameManager.Instance.NecromancyLevel);
         Assert.Equal(1, GameManager.Instance.PotionInstaProfitCount);
         Assert.Equal(1, GameManager.Instance.PotionInstaMinionCount);

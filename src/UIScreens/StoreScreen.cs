@@ -23,7 +23,7 @@ public class StoreScreen: Screen
 
         profitBoost.Setup(() => Buy(profitBoost, () => GameManager.Instance.AddStoreProfitBoost(1)));
         speedBoost.Setup(() => Buy(speedBoost, () => GameManager.Instance.AddStoreSpeedBoost(1)));
-        adBoost.Setup(() => Buy(adBoost, () => GameManager.Instance.AddStoreAdBoost(1)));
+        adBoost.Setup(() => Buy(adBoost, () => { GameManager.Instance.AddStoreAdBoost(1); GameManager.Instance.ResyncAdBoostMultiplier(); }));
         necromancyLevel.Setup(() => Buy(necromancyLevel, GameManager.Instance.GainFullNecromancyLevel));
         profitPotion.Setup(() => Buy(profitPotion, () => GameManager.Instance.GainAlchemyPotionInstantProfits(1)));
         minionPotion.Setup(() => Buy(minionPotion, () => GameManager.Instance.GainAlchemyPotionInstantMinions(1)));

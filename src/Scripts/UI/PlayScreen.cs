@@ -396,7 +396,7 @@ public class PlayScreen : Screen
         TimeSpan boostRemainingTime = TimeSpan.FromSeconds(GameManager.Instance.AdBoostTimeRemaining);
         int boostRemaining = GameManager.Instance.AdBoostUsesRemaining;
 
-        adBoostTime.text = boostRemainingTime.Hours.ToString("00") + ":" + boostRemainingTime.Minutes.ToString("00") 
+        adBoostTime.text = (boostRemainingTime.Days * 24 + boostRemainingTime.Hours).ToString("00") + ":" + boostRemainingTime.Minutes.ToString("00") 
                             + ":" + boostRemainingTime.Seconds.ToString("00");
         adBoostProgressBar.fillAmount = Mathf.Clamp((float)boostRemainingTime.TotalSeconds
             / ((AdBoostData.AD_LIMIT_PER_DAY - boostRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 
