@@ -416,13 +416,12 @@ public class Game
                 output = ScreenText();
                 break;
             case "quit":
-                Engine.Quit();
-                Ended = true;
+                Application.Quit();
                 break;
             default:
                 return "unknown command: " + words[0] + " (tap PATH, wait SECONDS, back, pause, resume, screen, quit)\n";
         }
-        // A quit the game asks for closes the app, as Unity's Application.Quit does
+        // A quit, the player's or one the game asks for, closes the app once, as Unity's Application.Quit does
         if (Application.QuitRequested && !Ended)
         {
             Engine.Quit();
