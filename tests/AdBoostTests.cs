@@ -25,6 +25,7 @@ public class AdBoostTests
         Assert.Contains("adBoostScreen/adMultiplierText: x2 profits for 6 hours", screen);
         Assert.Contains("playWindow/adBoostTime: 05:59:59", screen);
         Assert.Equal(2, GameManager.Instance.CurrAdRevModifier);
+        Assert.Contains(UTNotifications.Manager.Instance.Scheduled, n => n.Id == 9991001 && n.TriggerInSeconds > 21590);
 
         test.Run("tap adFailedUI/closeButton", "tap watchAdButton", "tap watchAdButton", "tap watchAdButton");
 

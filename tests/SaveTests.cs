@@ -129,6 +129,20 @@ public class SaveTests
         Assert.Empty(UnityEngine.Engine.Errors);
     }
 
+    [Fact]
+    public void AFailedWriteOfTheSaveFileIsNotTakenForASave()
+    {
+        TestGame test = TestGame.Start();
+        File.Delete(Path.Combine(test.dir, "gamedata.dat"));
+        Directory.CreateDirectory(Path.Combine(test.dir, "gamedata.dat")); // the file can't be written
+        TextWriter stderr = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try { test.Run("pause"); } finally { Console.SetError(stderr); }
+
+        Assert.Contains("OnApplicationPause.Save failed", log.ToString());
+    }
+
     static T RoundTrip<T>(AbstractData<T> data, Func<JSONObject, T> fromJSON)
     {
         T back = fromJSON(new JSONObject(data.toJSON().Print(false), -2, false, false));
@@ -149,6 +163,8 @@ public class SaveTests
             requestForRatingShown = true, lastTimeOnline = DateTime.Now.AddHours(-5) }, GameData.fromJSON);
         // The game reads the stored times of necromancy and potions back as whole seconds
         RoundTrip(new NecromancyData { necromancyLevel = 12, currentXpTowardNextLevel = 77, nextLevelXp = 4156, totalXp = 30000, storedCurrentTime = 6 }, NecromancyData.fromJSON);
+        // An older save without a total XP gets it from its level and XP: 100 + 282 to reach level 3, plus 5
+        Assert.Equal(387, NecromancyData.fromJSON(new NecromancyData { necromancyLevel = 3, currentXpTowardNextLevel = 5 }.toJSON()).totalXp);
         RoundTrip(new TutorialData { WelcomeMessageComplete = true, FirstBusinessPurchased = true, MapDialog2Complete = true, OkToCloseReminder = true }, TutorialData.fromJSON);
         RoundTrip(new OverseerData { isHired = true }, OverseerData.fromJSON);
         RoundTrip(new MinionUpgradeData { isUnlocked = true }, MinionUpgradeData.fromJSON);

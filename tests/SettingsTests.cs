@@ -23,7 +23,7 @@ public class SettingsTests
         Assert.Empty(Notifications.Instance.Scheduled);
         test.Run("tap notificationButton");
         Assert.Contains("settingsScreen/notificationText: ON", test.Screen());
-        Assert.Equal(2, Notifications.Instance.Scheduled.Count);
+        Assert.Equal(9991002, Assert.Single(Notifications.Instance.Scheduled).Id); // the storeroom fills; no ad boost runs out
 
         test.Run("tap statsButton", "tap contactButton");
         string screen = test.Screen();

@@ -26,7 +26,7 @@ public class NotificationsManager : MonoBehaviour
 
     public void ScheduleAdBoostNotification()
     {
-        if (GameManager.Instance.GetPrefNotificationsOn())
+        if (GameManager.Instance.GetPrefNotificationsOn() && (int)GameManager.Instance.AdBoostTimeRemaining > 0)
         {
             Manager.Instance.ScheduleNotification((int)GameManager.Instance.AdBoostTimeRemaining,
                                                             "Your Ad Boost Has Run Out!",

@@ -60,16 +60,16 @@ public class Region
 
         regionUnlockDefs = def.regionOnlyUnlocks;
         
-        business0 = new Business(def.business0, gd.business0Meta, _data.business0, _meta);
-        business1 = new Business(def.business1, gd.business1Meta, _data.business1, _meta);
-        business2 = new Business(def.business2, gd.business2Meta, _data.business2, _meta);
-        business3 = new Business(def.business3, gd.business3Meta, _data.business3, _meta);
-        business4 = new Business(def.business4, gd.business4Meta, _data.business4, _meta);
-        business5 = new Business(def.business5, gd.business5Meta, _data.business5, _meta);
-        business6 = new Business(def.business6, gd.business6Meta, _data.business6, _meta);
-        business7 = new Business(def.business7, gd.business7Meta, _data.business7, _meta);
-        business8 = new Business(def.business8, gd.business8Meta, _data.business8, _meta);
-        business9 = new Business(def.business9, gd.business9Meta, _data.business9, _meta);
+        business0 = new Business(def.business0, gd.business0Meta, data.business0, _meta);
+        business1 = new Business(def.business1, gd.business1Meta, data.business1, _meta);
+        business2 = new Business(def.business2, gd.business2Meta, data.business2, _meta);
+        business3 = new Business(def.business3, gd.business3Meta, data.business3, _meta);
+        business4 = new Business(def.business4, gd.business4Meta, data.business4, _meta);
+        business5 = new Business(def.business5, gd.business5Meta, data.business5, _meta);
+        business6 = new Business(def.business6, gd.business6Meta, data.business6, _meta);
+        business7 = new Business(def.business7, gd.business7Meta, data.business7, _meta);
+        business8 = new Business(def.business8, gd.business8Meta, data.business8, _meta);
+        business9 = new Business(def.business9, gd.business9Meta, data.business9, _meta);
 
         business0.SubscribeBusiness(Business.BusinessMessage.LEVEL_UP, HandleBusinessLevelup);
         business1.SubscribeBusiness(Business.BusinessMessage.LEVEL_UP, HandleBusinessLevelup);
@@ -135,16 +135,16 @@ public class Region
         data.isOwned = false;
         data.currentUnlockPosition = 0;
 
-        business0.Reset();
-        business1.Reset();
-        business2.Reset();
-        business3.Reset();
-        business4.Reset();
-        business5.Reset();
-        business6.Reset();
-        business7.Reset();
-        business8.Reset();
-        business9.Reset();
+        business0?.Reset();
+        business1?.Reset();
+        business2?.Reset();
+        business3?.Reset();
+        business4?.Reset();
+        business5?.Reset();
+        business6?.Reset();
+        business7?.Reset();
+        business8?.Reset();
+        business9?.Reset();
 
         //Type, Action
         subscribers = new Dictionary<RegionMessage, List<System.Action>>()

@@ -39,15 +39,15 @@ public class Business
     // Constructor
     public Business(BusinessDefinition _def, BusinessMeta _meta, BusinessData _data, RegionMeta _regionMeta)
     {
+        def = _def;
+        meta = _meta;
+        regionMeta = _regionMeta;
+
         data = _data;
         if (data == null)
         {
             Reset();
         }
-
-        def = _def;
-        meta = _meta;
-        regionMeta = _regionMeta;
 
         // Initialize Costs
         startingRevenue = def.startingRevenueBase * Math.Pow(10, def.startingRevenuePow);

@@ -54,7 +54,7 @@ public class NecromancyData : AbstractData<NecromancyData>
 			output.totalXp = (int)obj.GetField("totalXp").f;
 			if (output.totalXp == 0)
 			{
-				UtilityTools.NecromancyTools.CalculateTotalXp(output.necromancyLevel, output.currentXpTowardNextLevel);
+				output.totalXp = UtilityTools.NecromancyTools.CalculateTotalXp(output.necromancyLevel, output.currentXpTowardNextLevel);
 			}
 		}
 		else

@@ -459,6 +459,7 @@ public class SaveDataManager
             }
             catch (Exception)
             {
+                return false;
             }
             finally
             {
