@@ -93,7 +93,7 @@ public class PlayScreen : Screen
         adboostButton.DeactivateButtonNotification();
         HandleToClaimMinionChange();
 
-        availLordsOfChaos = 0;
+        availableOverseers = 0;
         
         GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, UpdateMoneyText);
         GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.SoulGemChange, UpdateSoulGemText);
@@ -158,7 +158,7 @@ public class PlayScreen : Screen
         {
             u.Reset();
         }
-        availLordsOfChaos = 0;
+        availableOverseers = 0;
         GameManager.Instance.ui.overseerWindow.ForceOverseerAvailableSync();
     }
 
@@ -325,12 +325,12 @@ public class PlayScreen : Screen
     }
 
 
-    int availLordsOfChaos;
+    int availableOverseers;
     public void HandleOverseerAvailable()
     {
-        availLordsOfChaos++;
+        availableOverseers++;
 
-        if(availLordsOfChaos > 0){
+        if(availableOverseers > 0){
             overseerButton.ActivateButtonNotification();
         }
         else
@@ -341,13 +341,13 @@ public class PlayScreen : Screen
 
     public void HandleOverseerUnavailable()
     {
-        availLordsOfChaos--;
+        availableOverseers--;
 
-        if (availLordsOfChaos < 0){
-            availLordsOfChaos = 0;
+        if (availableOverseers < 0){
+            availableOverseers = 0;
         }
 
-        if (availLordsOfChaos > 0)
+        if (availableOverseers > 0)
         {
             overseerButton.ActivateButtonNotification();
         }
@@ -394,12 +394,12 @@ public class PlayScreen : Screen
     public void UpdateAdBoostUI()
     {
         TimeSpan boostRemainingTime = TimeSpan.FromSeconds(GameManager.Instance.AdBoostTimeRemaining);
-        int boostRemaining = GameManager.Instance.AdBoostUsesRemaining;
+        int usesRemaining = GameManager.Instance.AdBoostUsesRemaining;
 
         adBoostTime.text = (boostRemainingTime.Days * 24 + boostRemainingTime.Hours).ToString("00") + ":" + boostRemainingTime.Minutes.ToString("00") 
                             + ":" + boostRemainingTime.Seconds.ToString("00");
         adBoostProgressBar.fillAmount = Mathf.Clamp((float)boostRemainingTime.TotalSeconds
-            / ((AdBoostData.AD_LIMIT_PER_DAY - boostRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 
+            / ((AdBoostData.AD_LIMIT_PER_DAY - usesRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 
                                                     0f, 1f);
     }
 
