@@ -34,19 +34,19 @@ public class GrimReaperAnimationScreen : Screen
         }
         Shuffle(positions);
 
-        float delaay = 0.3f;
+        float delay = 0.3f;
 
         for (int i = 0; i < lazers.Length; ++i)
         {
-            delaay -= 0.01f * (1 + Mathf.Floor(i/6));
-            if (delaay < 0.02f)
+            delay -= 0.01f * (1 + Mathf.Floor(i/6));
+            if (delay < 0.02f)
             {
-                delaay = 0.02f;
+                delay = 0.02f;
             }
 
             GameManager.Instance.audioManager.PlaySound(SoundType.SUMMON_BOLT);
             lazers[positions[i]].GetComponent<Animator>().SetTrigger("FireLazerNoSpawn");
-            yield return new WaitForSeconds(UnityEngine.Random.Range(1,4)* delaay);
+            yield return new WaitForSeconds(UnityEngine.Random.Range(1,4)* delay);
             
         }
 

@@ -20,10 +20,10 @@ public class MonteyCharacterUI : MonoBehaviour
     {
         if (isWalkingOffscreen)
         {
-            float j = (Time.time - startTime)/WalkDuration;
-            transform.position = Vector3.Lerp(startingPos, endPos, j);
+            float walkProgress = (Time.time - startTime)/WalkDuration;
+            transform.position = Vector3.Lerp(startingPos, endPos, walkProgress);
 
-            if (j >= 1)
+            if (walkProgress >= 1)
             {
                 isWalkingOffscreen = false;
                 this.gameObject.SetActive(false);
