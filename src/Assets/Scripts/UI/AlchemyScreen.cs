@@ -197,21 +197,21 @@ public class AlchemyScreen : Screen
         if (chest1.IsOpen && chest2.IsOpen && chest3.IsOpen)
         {
             mCurrentRewardIdentifier = GameManager.Instance.ActiveRecipeReward;
-            AlchemyRecipe mRewardRecipe = rewardList.getRandomItem();
-            AlchemyRecipe[] mingredients = new AlchemyRecipe[3];
-            for (int i = 0; i < mRewardRecipe.RequiredIngredientCount; ++i)
+            AlchemyRecipe rewardRecipe = rewardList.getRandomItem();
+            AlchemyRecipe[] ingredients = new AlchemyRecipe[3];
+            for (int i = 0; i < rewardRecipe.RequiredIngredientCount; ++i)
             {
-                mingredients[i] = mRewardRecipe;
+                ingredients[i] = rewardRecipe;
             }
 
-            if (mRewardRecipe.RequiredIngredientCount < 3)
+            if (rewardRecipe.RequiredIngredientCount < 3)
             {
-                int requiredIngredients = mRewardRecipe.RequiredIngredientCount;
+                int requiredIngredients = rewardRecipe.RequiredIngredientCount;
                 int firstIndex = 0;
                 if (requiredIngredients == 0)
                 {
                     firstIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count - 1);
-                    mingredients[0] = multiIngredientRecipes[firstIndex];
+                    ingredients[0] = multiIngredientRecipes[firstIndex];
                     ++requiredIngredients;
                 }
 
@@ -222,7 +222,7 @@ public class AlchemyScreen : Screen
                     {
                         nextIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count - 1);
                     }
-                    mingredients[i] = multiIngredientRecipes[nextIndex];
+                    ingredients[i] = multiIngredientRecipes[nextIndex];
                 }
             }
 
@@ -243,8 +243,8 @@ public class AlchemyScreen : Screen
                 mAmountGained = GameManager.Instance.CalculateSnakeOilMoneyGain();
             }
 
-            mNextIngredients = mingredients;
-            mNextRecipe = mRewardRecipe.RewardIdentifier;
+            mNextIngredients = ingredients;
+            mNextRecipe = rewardRecipe.RewardIdentifier;
 
             Invoke("FadeChests", 0.75f);
         }
@@ -291,9 +291,9 @@ public class AlchemyScreen : Screen
         ClaimAlchemyRewards(mCurrentRewardIdentifier, mAmountGained, mNextRecipe, mNextIngredients);
     }
 
-    private void ClaimAlchemyRewards(AlchemyRewardIdentifier currentRewardIdentifier, double moneyGained, AlchemyRewardIdentifier nextRecipe, AlchemyRecipe[] nextIngredients)
+    private void ClaimAlchemyRewards(AlchemyRewardIdentifier currentRewardIdentifier, double amountGained, AlchemyRewardIdentifier nextRecipe, AlchemyRecipe[] nextIngredients)
     {
-        GameManager.Instance.DataGainAlchemyReward(currentRewardIdentifier, moneyGained, nextRecipe, nextIngredients);
+        GameManager.Instance.DataGainAlchemyReward(currentRewardIdentifier, amountGained, nextRecipe, nextIngredients);
         UpdatePotionButtons();
 
         chest1.Reset(nextIngredients[0].RequiredIngredient);
