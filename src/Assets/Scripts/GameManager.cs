@@ -983,16 +983,13 @@ public class GameManager : MonoBehaviour {
 
         switch(identifier) {
             case AlchemyScreen.AlchemyRewardIdentifier.SOUL_GEM_1:
-                int a = (int) Math.Round(amountGain);
-                AddSoulGem(a, true);
+                AddSoulGem((int)Math.Round(amountGain), true);
                 break;
             case AlchemyScreen.AlchemyRewardIdentifier.SOUL_GEM_2:
-                int b = (int)Math.Round(amountGain);
-                AddSoulGem(b, true);
+                AddSoulGem((int)Math.Round(amountGain), true);
                 break;
             case AlchemyScreen.AlchemyRewardIdentifier.SOUL_GEM_3:
-                int c = (int)Math.Round(amountGain);
-                AddSoulGem(c, true);
+                AddSoulGem((int)Math.Round(amountGain), true);
                 break;
             case AlchemyScreen.AlchemyRewardIdentifier.PROFIT_POTION:
                 AddPotionCount(AlchemyPotionIdentifier.PROFIT_BOOST, 1);

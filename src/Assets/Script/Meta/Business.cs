@@ -258,11 +258,8 @@ public class Business
     {
         if (timeofflineSeconds > 0 && IsOwned)
         {
-            float time = 0;
             data.storedCurrentTime += timeofflineSeconds;
-            time = StoredCurrentTime % (float)RevenueProgressBarTime;
-
-            data.storedCurrentTime = time;
+            data.storedCurrentTime = StoredCurrentTime % (float)RevenueProgressBarTime;
         }
     }
 
