@@ -247,8 +247,7 @@ public class SaveDataManager
             }
             textReader.Close(); //Close the file.
 
-            JSONObject gameData = new JSONObject(saveDataString, -2, false, false);
-            return gameData;
+            return new JSONObject(saveDataString, -2, false, false);
         }
         catch (UnauthorizedAccessException e)
         {
@@ -302,8 +301,7 @@ public class SaveDataManager
     public static bool SaveLocalOnly(SaveData data)
     {
         JSONObject allGameData = GameDataToJSON(data); //convert save data to JSON
-        bool savedcorrectly = SaveJSONToLocalFile(allGameData, PlayerPrefs.GetString(FILE_SAVE_PATH_PREF)); //write JSON to local file
-        return savedcorrectly;
+        return SaveJSONToLocalFile(allGameData, PlayerPrefs.GetString(FILE_SAVE_PATH_PREF)); //write JSON to local file
     }
 
     /// <summary>
@@ -526,17 +524,17 @@ public class SaveDataManager
                     Debug.Log("SyncLocalWithCloudData() - data found in NEW format...");  
 
                     JSONObject gamedataOnline = new JSONObject(dataRecordNew.Value, -2, false, false);
-                    if (gamedataOnline == null || !gamedataOnline.HasField(MoneyData.JSONName.ToString()))
+                    if (gamedataOnline == null || !gamedataOnline.HasField(MoneyData.JSONName))
                     {
                         if (firstEverSaveCheck1)
                             firstEverSaveCheck2 = true;
 
-                        Debug.Log("SyncLocalWithCloudData() - No online data available 4 - returning local data " + (gamedataOnline != null ? string.Empty : "full game data null") + (gamedataOnline.HasField(MoneyData.JSONName.ToString()) ? string.Empty : "no money data section "));
+                        Debug.Log("SyncLocalWithCloudData() - No online data available 4 - returning local data " + (gamedataOnline != null ? string.Empty : "full game data null") + (gamedataOnline.HasField(MoneyData.JSONName) ? string.Empty : "no money data section "));
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
                         return;
                     }
 
-                    JSONObject onlineMoneyData = gamedataOnline.GetField(MoneyData.JSONName.ToString());
+                    JSONObject onlineMoneyData = gamedataOnline.GetField(MoneyData.JSONName);
 
                     if (onlineMoneyData == null || !onlineMoneyData.HasField("allTimeMoneyGained"))
                     {
@@ -552,7 +550,7 @@ public class SaveDataManager
                     MoneyData onlineMoneyDataCompleted = MoneyData.fromJSON(onlineMoneyData);
 
                     //Make sure a valid file path is available if game data JSON is null                   
-                    if (_localData == null || !_localData.HasField(MoneyData.JSONName.ToString())
+                    if (_localData == null || !_localData.HasField(MoneyData.JSONName)
                         || _localData.GetField(MoneyData.JSONName) == null)
                     {
                         //we know that since the saveDataJSON is null that we've never saved it, so the first dir will fail
@@ -678,7 +676,7 @@ public class SaveDataManager
                     MoneyData onlineMoneyDataCompleted = MoneyData.fromJSON(onlineMoneyData);
 
                     //Make sure a valid file path is available if game data JSON is null
-                    if (_localData == null || !_localData.HasField(MoneyData.JSONName.ToString())
+                    if (_localData == null || !_localData.HasField(MoneyData.JSONName)
                         || _localData.GetField(MoneyData.JSONName) == null)
                     {
                         //we know that since the saveDataJSON is null that we've never saved it, so the first dir will fail
