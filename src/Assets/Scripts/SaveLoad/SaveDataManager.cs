@@ -37,8 +37,8 @@ public class SaveDataManager
     /// <summary>
     /// this is used to determine whether to write to file after syncing with cloud during first save
     /// </summary>
-    static bool firstEverSaveCheck1 = false;
-    static bool firstEverSaveCheck2 = false;
+    static bool newLocalGameCreated = false;
+    static bool noCloudSaveFound = false;
 
     /// <summary>
     /// check if we are currently writing to local file, prevent collisions
@@ -53,8 +53,8 @@ public class SaveDataManager
         {
             //Set our flags to false at beginning
             alreadyWritingLocal = false;
-            firstEverSaveCheck1 = false;
-            firstEverSaveCheck2 = false;
+            newLocalGameCreated = false;
+            noCloudSaveFound = false;
 
             //first load local  
             JSONObject localData = LoadLocalData(loadingManager);
@@ -119,8 +119,8 @@ public class SaveDataManager
             MinionUpgradeDefinition definition = minionUpgradeDefs[i];
             if (upgradeJSON.HasField(definition.upgradeIdentifier))
             {
-                JSONObject upgradeOverseerUJSON = upgradeJSON.GetField(definition.upgradeIdentifier);
-                minionUpgrades[i] = new MinionUpgrade(definition, MinionUpgradeData.fromJSON(upgradeOverseerUJSON));
+                JSONObject upgradeUserData = upgradeJSON.GetField(definition.upgradeIdentifier);
+                minionUpgrades[i] = new MinionUpgrade(definition, MinionUpgradeData.fromJSON(upgradeUserData));
             }
             else
             {
@@ -226,7 +226,7 @@ public class SaveDataManager
             SaveJSONToLocalFile(newGameData, filePath);
 
             //set flag to indicate game has not saved (including first save startup check)
-            firstEverSaveCheck1 = true;
+            newLocalGameCreated = true;
 
             return newGameData;
         }
@@ -514,8 +514,8 @@ public class SaveDataManager
                     if (dataRecordNew == null)
                     {
                         Debug.Log("SyncLocalWithCloudData() - No online data available 2 - returning local data");
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
                         return;
@@ -526,8 +526,8 @@ public class SaveDataManager
                     JSONObject gamedataOnline = new JSONObject(dataRecordNew.Value, -2, false, false);
                     if (gamedataOnline == null || !gamedataOnline.HasField(MoneyData.JSONName))
                     {
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         Debug.Log("SyncLocalWithCloudData() - No online data available 4 - returning local data " + (gamedataOnline != null ? string.Empty : "full game data null") + (gamedataOnline.HasField(MoneyData.JSONName) ? string.Empty : "no money data section "));
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
@@ -538,8 +538,8 @@ public class SaveDataManager
 
                     if (onlineMoneyData == null || !onlineMoneyData.HasField("allTimeMoneyGained"))
                     {
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         Debug.Log("SyncLocalWithCloudData() - No online data available 3 - returning local data");
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
@@ -604,8 +604,8 @@ public class SaveDataManager
                     Debug.Log("SaveDataManager.SyncLocalWithCloudData() - Could not load online player data");
                     Debug.Log(error.ErrorMessage);
 
-                    if (firstEverSaveCheck1)
-                        firstEverSaveCheck2 = true;
+                    if (newLocalGameCreated)
+                        noCloudSaveFound = true;
 
                     SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
                 }
@@ -645,8 +645,8 @@ public class SaveDataManager
                     if (!result.Data.TryGetValue(OnlineSaveSections.MONEY_DATA.ToString(), out dataRecord))
                     {
                         Debug.Log("SyncLocalWithCloudData() - No online data available 1 - returning local data");
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
                         return;
@@ -654,8 +654,8 @@ public class SaveDataManager
                     if (dataRecord == null)
                     {
                         Debug.Log("SyncLocalWithCloudData() - No online data available 2 - returning local data");
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
                         return;
@@ -666,8 +666,8 @@ public class SaveDataManager
                     JSONObject onlineMoneyData = new JSONObject(dataRecord.Value, -2, false, false);
                     if (onlineMoneyData == null || !onlineMoneyData.HasField("lifetimeMoneyGained"))
                     {
-                        if (firstEverSaveCheck1)
-                            firstEverSaveCheck2 = true;
+                        if (newLocalGameCreated)
+                            noCloudSaveFound = true;
 
                         Debug.Log("SyncLocalWithCloudData() - No online data available 3 - returning local data");
                         SendSaveDataToLoadingManager(_loadingManager, _localData, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs, playfabPlayerID);
@@ -908,13 +908,13 @@ public class SaveDataManager
     {
         SaveData completedData = JSONToSaveData(_saveDataJSON, businessOverseerDefs, businessMetaDefs, minionUpgradeDefs);
         //save first time load to PlayFab
-        if (firstEverSaveCheck1 && firstEverSaveCheck2 && playfabPlayerID != null && Application.internetReachability != NetworkReachability.NotReachable)
+        if (newLocalGameCreated && noCloudSaveFound && playfabPlayerID != null && Application.internetReachability != NetworkReachability.NotReachable)
         {
             _loadingManager.BroadCast(LoadingManager.LoadingState.CREATING_PROFILE);
 
             Save(completedData);            
-            firstEverSaveCheck1 = false;
-            firstEverSaveCheck2 = false;
+            newLocalGameCreated = false;
+            noCloudSaveFound = false;
         }
         _loadingManager.HandleSaveDataLoad(completedData, playfabPlayerID);
     }
