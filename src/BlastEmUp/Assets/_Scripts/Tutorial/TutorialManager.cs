@@ -44,10 +44,10 @@ public class TutorialManager : MonoBehaviour
     static double OVERSEER_UNLOCK_MONEY = 3000;
     static double AD_BOOST_UNLOCK_MONEY = 200000;
     static double NECROMANCY_REMINDER_AMOUNT = 1500000;
-    static double ALCHEMY_UNLOCK_COUNT = 5000000;
-    static double SOUL_GEM_SHOP_UNLOCK_COUNT = 100000000;
+    static double ALCHEMY_UNLOCK_MONEY = 5000000;
+    static double SOUL_GEM_SHOP_UNLOCK_MONEY = 100000000;
     static double MINION_CLAIM_UNLOCK_COUNT = 10;
-    static double MAP_UNLOCK_COUNT = 3000000000;
+    static double MAP_UNLOCK_MONEY = 3000000000;
     #endregion
     #region Setup
     //All the data
@@ -150,7 +150,7 @@ public class TutorialManager : MonoBehaviour
                 HandleUnityCustomEvent("AdBoostButtonUnlocked");
             }
         }
-        if (GameManager.Instance.AllTimeMoneyGained < ALCHEMY_UNLOCK_COUNT && !data.AlchemyButtonUnlocked)
+        if (GameManager.Instance.AllTimeMoneyGained < ALCHEMY_UNLOCK_MONEY && !data.AlchemyButtonUnlocked)
         {
             GameManager.Instance.ui.playWindow.AlchemyButton.gameObject.SetActive(false);
             GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, ShowAlchemyTutorial1);
@@ -171,7 +171,7 @@ public class TutorialManager : MonoBehaviour
         {
             data.AlchemyFirstClose = true;
         }
-        if (GameManager.Instance.AllTimeMoneyGained < SOUL_GEM_SHOP_UNLOCK_COUNT && !data.SoulGemShopUnlocked)
+        if (GameManager.Instance.AllTimeMoneyGained < SOUL_GEM_SHOP_UNLOCK_MONEY && !data.SoulGemShopUnlocked)
         {
             GameManager.Instance.ui.playWindow.soulgemShopButton.button.gameObject.SetActive(false);
             GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, ShowSoulGemShopTutorial);
@@ -200,7 +200,7 @@ public class TutorialManager : MonoBehaviour
                 HandleUnityCustomEvent("MinionResetUnlocked");
             }
         }
-        if (GameManager.Instance.AllTimeMoneyGained < MAP_UNLOCK_COUNT && !data.MapButtonUnlocked)
+        if (GameManager.Instance.AllTimeMoneyGained < MAP_UNLOCK_MONEY && !data.MapButtonUnlocked)
         {
             GameManager.Instance.ui.playWindow.TravelButton.gameObject.SetActive(false);
             GameManager.Instance.MessagingManager.Subscribe(MessagingManager.MessageType.MoneyChange, ShowMapTutorial1);
@@ -465,7 +465,7 @@ public class TutorialManager : MonoBehaviour
 
     void ShowSoulGemShopTutorial()
     {
-        if (GameManager.Instance.AllTimeMoneyGained >= SOUL_GEM_SHOP_UNLOCK_COUNT && data.AlchemyButtonUnlocked)
+        if (GameManager.Instance.AllTimeMoneyGained >= SOUL_GEM_SHOP_UNLOCK_MONEY && data.AlchemyButtonUnlocked)
         {
             GameManager.Instance.MessagingManager.Unsubscribe(MessagingManager.MessageType.MoneyChange, ShowSoulGemShopTutorial);
             //show dialog         
@@ -493,7 +493,7 @@ public class TutorialManager : MonoBehaviour
 
     void ShowAlchemyTutorial1()
     {
-        if (GameManager.Instance.AllTimeMoneyGained >= ALCHEMY_UNLOCK_COUNT)
+        if (GameManager.Instance.AllTimeMoneyGained >= ALCHEMY_UNLOCK_MONEY)
         {
             GameManager.Instance.MessagingManager.Unsubscribe(MessagingManager.MessageType.MoneyChange, ShowAlchemyTutorial1);
             //show dialog         
@@ -545,7 +545,7 @@ public class TutorialManager : MonoBehaviour
 
     void ShowMapTutorial1()
     {
-        if (GameManager.Instance.AllTimeMoneyGained >= MAP_UNLOCK_COUNT)
+        if (GameManager.Instance.AllTimeMoneyGained >= MAP_UNLOCK_MONEY)
         {
             GameManager.Instance.MessagingManager.Unsubscribe(MessagingManager.MessageType.MoneyChange, ShowMapTutorial1);
             GameManager.Instance.ui.playWindow.TravelButton.gameObject.SetActive(true);
