@@ -76,9 +76,9 @@ public class MinionScreen: Screen
 
     public override void OnMinionReset()
     {
-        foreach (MinionUpgradeUIElement manager in minionUpgradeUIs)
+        foreach (MinionUpgradeUIElement upgradeUI in minionUpgradeUIs)
         {
-            manager.removeAllListeners();
+            upgradeUI.removeAllListeners();
         }
 
         minionUpgradeUIs.Clear();
