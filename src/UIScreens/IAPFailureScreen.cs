@@ -12,7 +12,7 @@ public class IAPFailureScreen: Screen
 
     public override void OnMinionReset() {}
 
-    public void ShowIAPSuccess(string failureText) {
+    public void ShowIAPFailure(string failureText) {
         successText.text = failureText;
 
         ShowScreen();

@@ -124,7 +124,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		else
 		{
 			//Need To Connect Error
-			GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Cannot connect to store. Please try again shortly.");
+			GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Cannot connect to store. Please try again shortly.");
 			Debug.Log("BuyProductID FAIL. Not initialized.");
 		}
 	}
@@ -278,22 +278,22 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		switch (failureReason)
 		{
 			case PurchaseFailureReason.ExistingPurchasePending:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Existing purchase already pending. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Existing purchase already pending. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.PaymentDeclined:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Your payment was declined. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Your payment was declined. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.ProductUnavailable:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Product is unavailable. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Product is unavailable. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.PurchasingUnavailable:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Purchasing unavailable. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Purchasing unavailable. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.SignatureInvalid:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Signature invalid. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Signature invalid. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.Unknown:
-				GameManager.Instance.ui.iapFailureScreen.ShowIAPSuccess("Purchase Failed: Unknown. Please try again in a short while.");
+				GameManager.Instance.ui.iapFailureScreen.ShowIAPFailure("Purchase Failed: Unknown. Please try again in a short while.");
 				break;
 			case PurchaseFailureReason.UserCancelled:
 				break;
