@@ -61,15 +61,17 @@ public class AdBoostTests
         TestGame test = StartWithAdBoostButton();
         test.Run("tap watchAdButton", "tap watchAdButton", "tap watchAdButton", "tap watchAdButton");
         AdBoostData data = TestGame.Get<AdBoostData>(GameManager.Instance, "adBoostData");
-        data.timeLeft = 2;
+        data.timeLeft = 62; // runs out after the next day's views come back
         data.lastAdPlaysReset = DateTime.Now.AddDays(-1);
 
-        test.Run("wait 61");
+        test.Run("wait 63");
 
         string screen = test.Screen();
         Assert.Equal(1, GameManager.Instance.CurrAdRevModifier);
         Assert.Contains("playWindow/adBoostTime: 00:00:00", screen);
         Assert.Contains("adBoostScreen/adsLeftText: 4", screen);
         Assert.Contains("[GameManager/UI/adBoostScreen/watchAdButton]\n", screen);
+        Assert.Equal(0, GameManager.Instance.ui.adBoostScreen.adProgressBar.fillAmount);
+        Assert.Equal(0, GameManager.Instance.ui.playWindow.adBoostProgressBar.fillAmount);
     }
 }

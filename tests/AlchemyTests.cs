@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using Potion = GameManager.AlchemyPotionIdentifier;
 using Reward = AlchemyScreen.AlchemyRewardIdentifier;
@@ -73,6 +74,26 @@ public class AlchemyTests
         test.Run("tap claimButton");
         Assert.Equal(money + 1000000, GameManager.Instance.CurrentMoney, 0);
         Assert.Equal(3, GameManager.Instance.AlchemySupplyAmount);
+    }
+
+    [Fact]
+    public void EveryPotionRecipeComesUpAsAChestIngredient()
+    {
+        TestGame test = StartInAlchemyRoom();
+        UnityEngine.Random.InitState(3);
+        GameManager.Instance.AddAlchemySupply(20);
+        var seen = new System.Collections.Generic.HashSet<Reward>();
+        for (int i = 0; i < 24; i++)
+        {
+            OpenChests(test);
+            test.Run("tap claimButton");
+            if (GameManager.Instance.ActiveChestIngredient.Distinct().Count() > 1) // not a potion's own three ingredients
+            {
+                seen.UnionWith(GameManager.Instance.ActiveChestIngredient);
+            }
+        }
+
+        Assert.Superset(new System.Collections.Generic.HashSet<Reward> { Reward.SPEED_POTION, Reward.PROFIT_POTION, Reward.NECRO_POTION, Reward.INSTA_PROFITS_POTION, Reward.INSTA_MINIONS_POTION }, seen);
     }
 
     [Fact]

@@ -161,8 +161,7 @@ public class SaveTests
         RoundTrip(new AdBoostData { timeLeft = 21599.5f, adsLeftToday = 2, lastAdPlaysReset = DateTime.Now.AddDays(-1) }, AdBoostData.fromJSON);
         RoundTrip(new GameData { totalTimePlayedActive = 12345.678, totalTimePlayedInactive = 1e7 / 3, numberOfGameResets = 4,
             requestForRatingShown = true, lastTimeOnline = DateTime.Now.AddHours(-5) }, GameData.fromJSON);
-        // The game reads the stored times of necromancy and potions back as whole seconds
-        RoundTrip(new NecromancyData { necromancyLevel = 12, currentXpTowardNextLevel = 77, nextLevelXp = 4156, totalXp = 30000, storedCurrentTime = 6 }, NecromancyData.fromJSON);
+        RoundTrip(new NecromancyData { necromancyLevel = 12, currentXpTowardNextLevel = 77, nextLevelXp = 4156, totalXp = 30000, storedCurrentTime = 6.5f }, NecromancyData.fromJSON);
         // An older save without a total XP gets it from its level and XP: 100 + 282 to reach level 3, plus 5
         Assert.Equal(387, NecromancyData.fromJSON(new NecromancyData { necromancyLevel = 3, currentXpTowardNextLevel = 5 }.toJSON()).totalXp);
         RoundTrip(new TutorialData { WelcomeMessageComplete = true, FirstBusinessPurchased = true, MapDialog2Complete = true, OkToCloseReminder = true }, TutorialData.fromJSON);
@@ -177,7 +176,7 @@ public class SaveTests
         AlchemyData alchemy = new AlchemyData { timeLeftForNextDelivery = 1799.25f, supplyAmount = 17, lifetimeDeliveriesOpened = 99, AlchemyRoomUpgradeOwned = 1,
             activeRecipe = AlchemyScreen.AlchemyRewardIdentifier.SNAKE_OIL, chestOpen = new[] { true, false, true } };
         alchemy.activeChestIngredient = new[] { AlchemyScreen.AlchemyRewardIdentifier.SOUL_GEM_1, AlchemyScreen.AlchemyRewardIdentifier.NECRO_POTION, AlchemyScreen.AlchemyRewardIdentifier.INSTA_MINIONS_POTION };
-        alchemy.profitBoostPotionData = new PotionData { potionCount = 3, potionTimeLeft = 299 };
+        alchemy.profitBoostPotionData = new PotionData { potionCount = 3, potionTimeLeft = 299.75f };
         alchemy.instantProfitPotionData = new PotionData { potionCount = 1000 };
         RoundTrip(alchemy, AlchemyData.fromJSON);
     }

@@ -33,6 +33,9 @@ public class SettingsTests
 
         test.Run("tap rateButton", "tap restoreButton", "tap socialButton", "tap twitchConnectButton");
         Assert.Equal(new[] { GameManager.Instance.rateGameUrlAndroid, "https://api.twitch.tv/kraken/oauth2/authorize?response_type=token&client_id=YOUR_TWITCH_CLIENT_ID&redirect_uri=undeadtycoon://oauth/callback/twitch/&scope=user_read" }, Application.OpenedURLs);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        test.Run("tap rateButton");
+        Assert.Equal(GameManager.Instance.rateGameUrlApple, Application.OpenedURLs[2]);
         Assert.Empty(Engine.Errors);
     }
 

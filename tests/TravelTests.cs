@@ -10,7 +10,7 @@ public class TravelTests
         TestGame test = TestGame.Start();
         MonteyIntro.Play(test);
         GameManager.Instance.AddMoney(3e10);
-        test.Run("wait 0.1", "tap TravelButton");
+        test.Run("wait 10", "tap summonButton", "wait 1", "tap TravelButton");
         string screen = test.Screen();
         Assert.Contains("regionContainer/Graveyard Tower: Graveyard Tower - You are here", screen);
         Assert.Contains("regionContainer/Bone Spire: Bone Spire - Buy for 25.000 Billion", screen);
@@ -26,6 +26,7 @@ public class TravelTests
         screen = test.Screen();
         Assert.Equal("Bone Spire", GameManager.Instance.GetActiveRegionMeta().RegionName);
         Assert.DoesNotContain("travelScreen/", screen);
+        Assert.DoesNotContain("Enemy(Clone)", screen); // the old tower's summoned enemy is gone
         Assert.Contains(Business1For + "1,000.00", screen);
 
         test.Run("tap TravelButton", "tap Graveyard Tower");

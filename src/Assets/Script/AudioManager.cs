@@ -110,7 +110,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlaySong(MusicSong song)
     {
-        if (sfxSource == null)
+        if (musicSource == null)
         {
             return;
         }

@@ -37,7 +37,7 @@ public class AdBoostScreen: Screen
         var usesRemaining = GameManager.Instance.AdBoostUsesRemaining;
 
         adProgressText.text = (time.Days * 24 + time.Hours).ToString("00") + ":" + time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00");
-        adProgressBar.fillAmount = Mathf.Clamp((float)time.TotalSeconds/((AdBoostData.AD_LIMIT_PER_DAY - usesRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 0f, 1.0f);
+        adProgressBar.fillAmount = Mathf.Clamp((float)time.TotalSeconds/(System.Math.Max(1, AdBoostData.AD_LIMIT_PER_DAY - usesRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 0f, 1.0f);
     }
 
     void Update()
@@ -101,6 +101,7 @@ public class AdBoostScreen: Screen
             catch( System.Exception e)
             {
                 Debug.Log("Advertisement.Show failed: " + e.Message);
+                isAdShowing = false;
                 this.adFailedUI.ShowSetText ( "Uh Oh! An unknown error occured while trying to load the Ad. Please try again in a little while." );
             }
 

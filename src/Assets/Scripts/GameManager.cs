@@ -1164,8 +1164,9 @@ public class GameManager : MonoBehaviour {
         ui.ShowRatingWindow();
     }
     public void LaunchRateGame() {
-        if (string.IsNullOrEmpty(rateGameUrlAndroid)) { return; }
-        Application.OpenURL(rateGameUrlAndroid);
+        string rateGameUrl = Application.platform == RuntimePlatform.IPhonePlayer ? rateGameUrlApple : rateGameUrlAndroid;
+        if (string.IsNullOrEmpty(rateGameUrl)) { return; }
+        Application.OpenURL(rateGameUrl);
     }
 
     public enum AlchemyPotionIdentifier {

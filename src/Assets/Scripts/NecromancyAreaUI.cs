@@ -37,6 +37,14 @@ public class NecromancyAreaUI : MonoBehaviour
 
     public void SetRegion ( RegionMeta currentRegion )
     {
+        foreach ( EnemyUI enemy in inactiveEnemies )
+        {
+            Destroy( enemy.gameObject );
+        }
+        foreach ( EnemyUI enemy in activeEnemies )
+        {
+            Destroy( enemy.gameObject );
+        }
         inactiveEnemies.Clear();
         activeEnemies.Clear();
 

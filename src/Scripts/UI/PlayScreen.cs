@@ -399,7 +399,7 @@ public class PlayScreen : Screen
         adBoostTime.text = (boostRemainingTime.Days * 24 + boostRemainingTime.Hours).ToString("00") + ":" + boostRemainingTime.Minutes.ToString("00") 
                             + ":" + boostRemainingTime.Seconds.ToString("00");
         adBoostProgressBar.fillAmount = Mathf.Clamp((float)boostRemainingTime.TotalSeconds
-            / ((AdBoostData.AD_LIMIT_PER_DAY - usesRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 
+            / (Math.Max(1, AdBoostData.AD_LIMIT_PER_DAY - usesRemaining) * AdBoostData.AD_BOOST_PER_WATCH_SECONDS), 
                                                     0f, 1f);
     }
 

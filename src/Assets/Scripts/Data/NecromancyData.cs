@@ -63,7 +63,7 @@ public class NecromancyData : AbstractData<NecromancyData>
 		}
 		if (obj.HasField("storedCurrentTime"))
 		{
-			output.storedCurrentTime = (int)obj.GetField("storedCurrentTime").f;
+			output.storedCurrentTime = obj.GetField("storedCurrentTime").f;
 		}
 		else
 		{

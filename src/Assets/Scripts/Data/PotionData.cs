@@ -27,7 +27,7 @@ public class PotionData : AbstractData<PotionData>
         }
 		if (obj.HasField("potionTimeLeft"))
 		{
-			output.potionTimeLeft = (int)obj.GetField("potionTimeLeft").f;
+			output.potionTimeLeft = obj.GetField("potionTimeLeft").f;
         }
         else
         {

@@ -210,7 +210,7 @@ public class AlchemyScreen : Screen
                 int firstIndex = 0;
                 if (requiredIngredients == 0)
                 {
-                    firstIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count - 1);
+                    firstIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count);
                     ingredients[0] = multiIngredientRecipes[firstIndex];
                     ++requiredIngredients;
                 }
@@ -220,7 +220,7 @@ public class AlchemyScreen : Screen
                     int nextIndex = firstIndex;
                     while (nextIndex == firstIndex)
                     {
-                        nextIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count - 1);
+                        nextIndex = UnityEngine.Random.Range(0, multiIngredientRecipes.Count);
                     }
                     ingredients[i] = multiIngredientRecipes[nextIndex];
                 }
